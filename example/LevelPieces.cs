@@ -52,7 +52,7 @@ public static class LevelPieces
         BoxCollider dc = death.AddComponent<BoxCollider>();
         dc.isTrigger = true;
         dc.size = new Vector3(1000, 1, 100);
-        death.AddComponent<AudioSource>();
+        death.AddComponent<AudioSource>().clip = new AudioClip("fall", 1f);
         death.AddComponent<death_trigger>();
 
         GameObject cam = B.Obj("Main Camera", "MainCamera");
@@ -89,7 +89,9 @@ public static class LevelPieces
         cacher.AddComponent<BoxCollider>().isTrigger = true;
         cacher.AddComponent<object_cacher>().cach_light = B.Add<MeshRenderer>(cacher, "light");
 
+        // Layer 2 (Ignore Raycast), as the death trigger: the editor's clicks pass its wide trigger.
         GameObject magnet = B.Child(bot, "magnet");
+        magnet.layer = 2;
         magnet.AddComponent<ParticleSystem>();
         SphereCollider mc = magnet.AddComponent<SphereCollider>();
         mc.isTrigger = true;

@@ -159,7 +159,7 @@ public static class Prefabs
     static GameObject Conveyor()
     {
         GameObject g = Switchable("conveyor", 9);
-        g.AddComponent<AudioSource>();
+        g.AddComponent<AudioSource>().clip = Clip("conveyor");
         B.Add<Rigidbody>(g, "rot").isKinematic = true;
         g.AddComponent<conveyor>().axis = Vector3.forward;
         return g;
@@ -169,7 +169,7 @@ public static class Prefabs
     {
         GameObject g = Switchable("jet_engine", 10);
         Trigger(g, new Vector3(0, 3, 0), new Vector3(1, 5, 1));
-        g.AddComponent<AudioSource>();
+        g.AddComponent<AudioSource>().clip = Clip("jet_engine");
         B.Add<rotarion>(g, "blades");
         B.Add<ParticleSystem>(g, "particles");
         g.AddComponent<jet_engine>();

@@ -127,6 +127,12 @@ public class EditorTests : GameTest
         Ed.ApplyObjToEdit();
         Frames(1);
         Assert.Empty(Object.FindObjectsOfType<gizmo_trigger>());
+        // the battery, within the robot's magnet field, is picked
+        Ed.GoToPickForEdit();
+        Click(3, 0);
+        Near(new Vector3(3, 0, 0), Object.FindObjectsOfType<gizmo_trigger>()[0].transform.parent.position);
+        Ed.ApplyObjToEdit();
+        Frames(1);
 
         Ed.EditAfterCreate(true);
         GameObject box = Place("box", -8, 4);
@@ -253,6 +259,10 @@ public class EditorTests : GameTest
         Ed.ResetCamera();
         Host.Run(8);
         Near(new Vector3(0, 0, -10), Camera.main.transform.position);
+        Ed.GoToFocusCamera();
+        Click(3, 0);
+        Host.Run(8);
+        Near(new Vector3(3, 0, -10), Camera.main.transform.position);
 
         Ed.ShowGrid(false);
         Assert.False(GameObject.FindGameObjectWithTag("grid").GetComponent<MeshRenderer>().enabled);

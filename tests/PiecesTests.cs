@@ -31,7 +31,7 @@ public class PiecesTests : GameTest
     }
 
     // The piece's category opens (its animation ends with AnimEnd), its button is chosen, a click at the screen
-    // centre creates it; it is then moved out of the robot's magnet field, which would catch later clicks.
+    // centre creates it; it is then moved off the robot, which would catch later clicks.
     static GameObject Place(string name, float x, float y)
     {
         constructor c = Find<constructor>();
@@ -190,6 +190,7 @@ public class PiecesTests : GameTest
         Frames(1);
         Assert.NotEqual(Quaternion.identity, blades.localRotation);
         Assert.True(jet.GetComponentInChildren<ParticleSystem>().isPlaying);
+        Assert.True(jet.GetComponent<AudioSource>().isPlaying);
         Rigidbody rb = box.GetComponent<Rigidbody>();
         Enter(jet, box);
         Frames(5);
@@ -203,6 +204,7 @@ public class PiecesTests : GameTest
         Frames(2);
         Assert.Equal(q, blades.localRotation);
         Assert.False(jet.GetComponentInChildren<ParticleSystem>().isPlaying);
+        Assert.False(jet.GetComponent<AudioSource>().isPlaying);
         NoErrors();
     }
 

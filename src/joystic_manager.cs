@@ -108,10 +108,10 @@ public class joystic_manager : MonoBehaviour {
         camera_input_vector.x = 0f;
       }
       if (s.DPad.Left == ButtonState.Pressed) {
-        camera_input_vector.z = 1f;
+        camera_input_vector.z = -1f;
       }
       if (s.DPad.Right == ButtonState.Pressed) {
-        camera_input_vector.z = -1f;
+        camera_input_vector.z = 1f;
       }
       if (s.DPad.Left == ButtonState.Released && s.DPad.Right == ButtonState.Released) {
         camera_input_vector.z = 0f;

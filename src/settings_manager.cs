@@ -607,6 +607,14 @@ public class settings_manager : MonoBehaviour {
     {
         yield return new WaitForEndOfFrame();
         AudioSource[] auds = FindObjectsOfType<AudioSource>();
+        // the kept sources go back to their start volumes before these are read again
+        for (int i = 0; i < sounds_audios.Count; i++)
+        {
+            if (sounds_audios[i] != null)
+            {
+                sounds_audios[i].volume = sounds_start_volumes[i];
+            }
+        }
         sounds_audios.Clear();
 
 

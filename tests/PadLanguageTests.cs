@@ -9,12 +9,12 @@ public class PadLanguageTests : GameTest
     const ButtonState R = ButtonState.Released, P = ButtonState.Pressed;
 
     // A connected pad in slot One holding button index `held` (joystic_manager's order Y, B, X, RB, LB, LT, RT),
-    // the D-pad up and the right stick's x as given.
-    static void Pad(int held = -1, ButtonState up = R, float rx = 0)
+    // the D-pad and the right stick's x as given.
+    static void Pad(int held = -1, ButtonState up = R, float rx = 0, ButtonState left = R, ButtonState right = R)
     {
         System.Func<int, ButtonState> b = i => i == held ? P : R;
         GamePad.SetState(PlayerIndex.One, new GamePadState(true,
-            new GamePadButtons(R, R, R, R, b(4), b(3), R, b(1), b(2), b(0)), new GamePadDPad(up, R, R, R),
+            new GamePadButtons(R, R, R, R, b(4), b(3), R, b(1), b(2), b(0)), new GamePadDPad(up, R, left, right),
             new GamePadThumbSticks(new GamePadThumbSticks.StickValue(0, 0), new GamePadThumbSticks.StickValue(rx, 0)),
             new GamePadTriggers(held == 5 ? 0.1f : 0, held == 6 ? 0.1f : 0)));
         Frames(2);
@@ -28,6 +28,17 @@ public class PadLanguageTests : GameTest
         Pad(rx: 1);
         Frames(20);
         Assert.True(cam.position.x > 0.01f);
+        // the D-pad, as set, pans sideways the same way
+        Find<settings_manager>().SetCamMoveType(2);
+        float x = cam.position.x;
+        Pad(left: P);
+        Host.Run(1);
+        Assert.True(cam.position.x < x - 0.01f);
+        x = cam.position.x;
+        Pad(right: P);
+        Host.Run(1);
+        Assert.True(cam.position.x > x + 0.01f);
+        Pad();
 
         Find<constructor>().TestGame();
         GameObject bot = GameObject.FindGameObjectWithTag("Player");

@@ -33,6 +33,17 @@ public class SettingsTests : GameTest
         Frames(3);
         Assert.Equal(0.5f, GameObject.FindGameObjectWithTag("GUI").GetComponent<AudioSource>().volume, 3);
         Assert.Equal(0.3f, Find<music_manager>().GetComponent<AudioSource>().volume, 3);
+
+        // a source kept across scenes is scaled from its own volume, not again at each load
+        AudioSource kept = Find<steam_atchvments>().GetComponent<AudioSource>();
+        SceneManager.LoadScene("editor");
+        Frames(3);
+        Assert.Equal(0.5f, kept.volume, 3);
+        Sm().SetSoundsVolume(0);
+        SceneManager.LoadScene("main_menu");
+        Frames(3);
+        Sm().SetSoundsVolume(1);
+        Assert.Equal(1f, kept.volume, 3);
         NoErrors();
     }
 

@@ -22,6 +22,8 @@ public class bot_magnet : MonoBehaviour
     {
         if(is_on)
         {
+            // A body destroyed inside the trigger never sends an exit.
+            bodies.RemoveAll(b => b == null);
             for (int i = 0; i < bodies.Count; i++)
             {
                 direction = transform.position - bodies[i].transform.position;

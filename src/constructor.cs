@@ -2201,8 +2201,8 @@ public class constructor : MonoBehaviour
             try
             {
                 
-                RemoveAll();
                 data = (LevelSave)bf.Deserialize(file);
+                RemoveAll();
                 
             }
             catch (System.ArgumentNullException)

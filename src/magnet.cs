@@ -19,13 +19,13 @@ public class magnet : MonoBehaviour {
   void Off() {
     is_on = false;
   }
-  // Update is called once per frame
-  void Update() {
+  void FixedUpdate() {
     if (is_on) {
+      // A body destroyed inside the trigger never sends an exit.
+      metals.RemoveAll(m => m == null);
       for (int i = 0; i < metals.Count; i++) {
         rel_dir = transform.position - metals[i].transform.position;
-        // Force is added in Update, so the total pull depends on frame rate; the force does not
-        // fall off with distance.
+        // Force is added each physics step; it does not fall off with distance.
         metals[i].AddForce(rel_dir.normalized * force);
       }
     }

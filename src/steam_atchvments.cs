@@ -139,6 +139,10 @@ public class steam_atchvments : MonoBehaviour {
             catch (System.ArgumentNullException)
             {
             }
+            catch (System.Runtime.Serialization.SerializationException)
+            {
+                atch = new AtchivmentsData();
+            }
             file.Close();
         }
         else

@@ -302,6 +302,7 @@ public class EditorPlayTests : GameTest
     {
         Load("editor");
         SaveAs("x");
+        GameObject box = Place("box");
         // a foreign class, and a List of a foreign struct whose items are written inline
         foreach (object foreign in new object[] { new System.Version(1, 2), new List<System.DateTime> { System.DateTime.Now } })
         {
@@ -310,6 +311,8 @@ public class EditorPlayTests : GameTest
             Find<load_button>().Click();
             Ed.CloseLoadGUI();
         }
+        Frames(1);
+        Assert.True(box);
         // the refused file is let go: the level is saved over it
         SaveAs("x");
         Assert.True(Gui("editor/save_gui/name_allready").activeSelf);

@@ -219,6 +219,9 @@ public class PiecesTests : GameTest
         Enter(mag, box);
         Frames(3);
         Assert.Equal(Vector3.zero, barrel.GetComponent<Rigidbody>().velocity);
+        GameObject spare = Object.Instantiate(barrel);
+        Enter(mag, spare);
+        Object.Destroy(spare);
         Enter(sw, box);
         Frames(5);
         Assert.Equal(-1, barrel.GetComponent<Rigidbody>().velocity.x, 3);
@@ -400,8 +403,11 @@ public class PiecesTests : GameTest
 
         GameObject mag = bot.transform.Find("magnet").gameObject;
         Rigidbody brb = bat.GetComponent<Rigidbody>();
+        GameObject spare = Object.Instantiate(bat);
+        Enter(mag, spare);
         Enter(mag, bat);
         Input.Press(KeyCode.M);
+        Object.Destroy(spare);
         Frames(5);
         Assert.True(mag.GetComponent<ParticleSystem>().isPlaying);
         Assert.True(Vector3.Dot(brb.velocity, bot.transform.position - bat.transform.position) > 0);

@@ -132,6 +132,14 @@ public class ToolsTests : GameTest
         Assert.NotNull(Find<cat>());
         Host.Run(2.1f);
         Assert.Null(Find<cat>());
+
+        // a damaged atch.dat gives an empty count
+        Application.Quit();
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "atch.dat"), "damaged");
+        Game.Setup(data);
+        PlayCatLevel();
+        Host.Run(2.1f);
+        Assert.NotNull(Find<cat>());
         NoErrors();
     }
 

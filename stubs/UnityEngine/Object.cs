@@ -16,6 +16,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
+    public class MissingReferenceException : Exception { public MissingReferenceException(string message) : base(message) { } }
 
     public class Object
     {
@@ -179,7 +180,7 @@ namespace UnityEngine
     {
         internal GameObject m_GameObject;
         public GameObject gameObject { get { return m_GameObject; } }
-        public Transform transform { get { return m_GameObject.transform; } }
+        public Transform transform { get { if (destroyed) throw new MissingReferenceException(GetType().Name + " has been destroyed"); return m_GameObject.transform; } }
         public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
         public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
 

@@ -83,6 +83,6 @@ public class ball_voice : MonoBehaviour
     void SayHit()
     {
         can_say = true;
-        Say(3);
+        Say(1);
     }
 }

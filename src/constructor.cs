@@ -891,8 +891,8 @@ public class constructor : MonoBehaviour
                 state = "edit";
                 temp_gizmo_trigger.Select(false);
                 temp_gizmo_trigger = null;
-                temp_undo.pos = obj_to_edit.transform.position;
-                temp_undo.rot = obj_to_edit.transform.rotation;
+                temp_undo.pos = temp_gizmo.transform.position;
+                temp_undo.rot = temp_gizmo.transform.rotation;
                 temp_undo.scale = obj_to_edit.transform.localScale;
                 undo_redo_manager.RegisterUndoRendo(temp_undo);
                 temp_undo = null;
@@ -1246,7 +1246,12 @@ public class constructor : MonoBehaviour
         Ray ray = main_cam.ScreenPointToRay(screen_pos);
         if (Physics.Raycast(ray, out hit, 1000f, def_layer))
         {
-            GameObject o = hit.collider.GetComponentInParent<obj_info>().gameObject;
+            obj_info temp_def = hit.collider.GetComponentInParent<obj_info>();
+            if (temp_def == null)
+            {
+                return;
+            }
+            GameObject o = temp_def.gameObject;
 
 
             if (o.tag == "switchable")

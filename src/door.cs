@@ -81,6 +81,7 @@ public class door : MonoBehaviour {
     }
     void Off ()
     {
+        anim.SetBool("Open", false);
         OnOffLights(false);
         is_on = false;
     }

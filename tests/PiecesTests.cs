@@ -133,6 +133,10 @@ public class PiecesTests : GameTest
         Assert.StartsWith("light_off", Mat(door, "light_right"));
         Enter(sw, box);
         Assert.True(anim.GetBool("Open"));
+        Enter(sw, box, "OnTriggerExit");
+        Assert.False(anim.GetBool("Open"));
+        Enter(sw, box);
+        Assert.True(anim.GetBool("Open"));
         Assert.StartsWith("light_on", Mat(door, "light_right"));
         Enter(door, box);
         Enter(door, bot, "OnTriggerExit");

@@ -94,6 +94,10 @@ public class ToolsTests : GameTest
         aud.lastOneShot = null;
         voice.Jump();
         Assert.Null(aud.lastOneShot);
+        Host.Run(1);
+        voice.SendMessage("SayHit");
+        Assert.Equal("hit", aud.lastOneShot.name);
+        aud.lastOneShot = null;
 
         Find<level_start>().SendMessage("AnimationStop");
         Host.Run(3);

@@ -37,7 +37,13 @@ public class UndoTests : GameTest
         E.Place("box", -8, 4);
         Assert.True(Undo.activeSelf);
         Assert.False(Redo.activeSelf);
-        E.Drag(1.5f, 0, 40);
+        // the move drag is let go in the frame the mouse moves
+        Input.MoveMouse(E.At(1.5f, 0));
+        Input.PressMouse(0);
+        Frames(1);
+        Input.MoveMouse(E.At(1.5f, 0) + new Vector3(40, 0, 0));
+        Input.ReleaseMouse(0);
+        Frames(1);
         E.Drag(3.5f, 0, 40);
         E.Ed.RotateObjectToNinety();
         E.Ed.RemoveEditableObject();

@@ -197,6 +197,7 @@ public class button : MonoBehaviour
                 if(enter_index[i] == null)
                 {
                     enter_index.RemoveAt(i);
+                    i--;
                 }
             }
 
@@ -243,11 +244,11 @@ public class button : MonoBehaviour
                             }
                         }
                     }
-                    else if (!is_on_on_start)
+                    else if (!is_on_on_start && !is_on)
                     {
                         OnObjects();
                     }
-                    else
+                    else if (is_on_on_start && is_on)
                     {
                         OffObjects();
                     }
@@ -317,7 +318,8 @@ public class button : MonoBehaviour
         aud.Play();
         can_go_to_loop = true;
         // The loop clip starts after on_sound's length, but only if nothing has cleared
-        // can_go_to_loop in the meantime.
+        // can_go_to_loop in the meantime; an earlier switch-on's wait is dropped.
+        StopAllCoroutines();
         StartCoroutine(GoToLoopSound());
         is_on = true;
         if (need_change_materials)

@@ -1957,6 +1957,8 @@ public class constructor : MonoBehaviour
         screenshot_camera.targetTexture = null;
         RenderTexture.active = null;
         screenshot_camera.gameObject.SetActive(false);
+        Destroy(rt);
+        Destroy(tex);
     }
 
     void Save(string folder, string file_name)

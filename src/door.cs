@@ -108,13 +108,13 @@ public class door : MonoBehaviour {
 	void Update () {
         if (enter_index.Count > 0)
         {
-            // Destroyed bodies never raise OnTriggerExit, so they are pruned here; RemoveAt inside
-            // the forward loop skips the next entry until a later frame.
+            // Destroyed bodies never raise OnTriggerExit, so they are pruned here.
             for (int i = 0; i < enter_index.Count; i++)
             {
 				if (enter_index[i] == null)
                 {
                     enter_index.RemoveAt(i);
+                    i--;
                 }
             }
             if (pause == false)

@@ -52,8 +52,8 @@ public class energy_effect : MonoBehaviour
                 {
                     lines_count = 2;
                 }
-                // Points run from the start and never reach end_point exactly.
-                line_length = dist / lines_count;
+                // Points run from the start to end_point.
+                line_length = dist / (lines_count - 1);
                 lines = new Vector3[lines_count];
                 
                 for (int i =0; i < lines.Length; i++)

@@ -68,9 +68,8 @@ public class jet_engine : MonoBehaviour {
           bodies[i].AddForce(transform.TransformDirection(Vector3.up) * force);
         }
         else {
-          // Removing here skips the element that moves into slot i; it is reached on the next
-          // step.
           bodies.RemoveAt(i);
+          i--;
         }
       }
     }

@@ -228,6 +228,7 @@ namespace UnityEngine
             c.Step();
             return c;
         }
+        public void StopAllCoroutines() { foreach (Coroutine c in Host.coroutines) if (c.owner == this) c.done = true; }
         public static void print(object message) { Debug.Log(message); }
     }
 

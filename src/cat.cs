@@ -48,7 +48,7 @@ public class cat : MonoBehaviour {
 	
 	void OnTriggerEnter (Collider other) {
 		if (game_start && other.tag == "Player") {
-			steam_atchvments steam_atch = (steam_atchvments)FindObjectOfType<steam_atchvments> ();
+			steam_atchvments steam_atch = FindObjectOfType<steam_atchvments> ();
 			if (steam_atch != null) {
 				steam_atch.SetCat (gameObject.GetComponent<obj_id>());
 			}

@@ -934,7 +934,7 @@ public class constructor : MonoBehaviour
         }
 
         
-        GameObject c = Instantiate(point_obj, GetSnapPos(point_pos), rot) as GameObject;
+        GameObject c = Instantiate(point_obj, GetSnapPos(point_pos), rot);
         c.name = point_obj.name;
         c.transform.SetParent(root_obj.transform);
 
@@ -1378,7 +1378,7 @@ public class constructor : MonoBehaviour
         SwitchLine l = new SwitchLine();
         l.target = target;
 
-        GameObject line = Instantiate(switch_line_obj) as GameObject;
+        GameObject line = Instantiate(switch_line_obj);
         LineRenderer r = line.GetComponent<LineRenderer>();
         r.SetPosition(0, root.transform.position + new Vector3(0, 0.5f,0));
         r.SetPosition(1, target.transform.position);
@@ -1546,7 +1546,7 @@ public class constructor : MonoBehaviour
             Destroy(temp_gizmo);
         }
 
-        temp_gizmo = Instantiate(gizmo_move, o.transform.position, o.transform.rotation) as GameObject;
+        temp_gizmo = Instantiate(gizmo_move, o.transform.position, o.transform.rotation);
 
         if(info.scalable == true)
         {
@@ -1935,18 +1935,14 @@ public class constructor : MonoBehaviour
     void CaptureScreen(string file_name)
     {
         screenshot_camera.gameObject.SetActive(true);
-        RenderTexture // render texture object
-            rt = new RenderTexture(Screen.width,
-                                     Screen.height, 24);
+        RenderTexture rt = new RenderTexture(Screen.width, Screen.height, 24);
 
         screenshot_camera.targetTexture = rt;
         RenderTexture.active = rt;
         screenshot_camera.Render();
 
-        Texture2D
-            tex = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
-        tex.ReadPixels(new Rect(0, 0, Screen.width + 0,
-                             Screen.height + 0), 0, 0);
+        Texture2D tex = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
+        tex.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
         tex.Apply();
 
 
@@ -2124,7 +2120,7 @@ public class constructor : MonoBehaviour
                 if (f.Extension == ".lev")
                 {
                     string name = Path.GetFileNameWithoutExtension(f.Name);
-                    GameObject l_button = Instantiate(button) as GameObject;
+                    GameObject l_button = Instantiate(button);
                     l_button.transform.SetParent(scroll_root.transform);
                     l_button.transform.localScale = new Vector3(1, 1, 1);
 
@@ -2261,7 +2257,7 @@ public class constructor : MonoBehaviour
                     //create simple object
                     Vector3 pos = new Vector3(so.pos_x, so.pos_y, so.pos_z);
                     Vector3 rot = new Vector3(so.rot_x, so.rot_y, so.rot_z);
-                    GameObject obj = Instantiate(objs[j]) as GameObject;
+                    GameObject obj = Instantiate(objs[j]);
                     obj.name = objs[j].name;
                     obj.transform.SetParent(root.transform);
                     obj.transform.position = pos;
@@ -2308,7 +2304,7 @@ public class constructor : MonoBehaviour
                     Vector3 pos = new Vector3(so.pos_x, so.pos_y, so.pos_z);
                     Vector3 rot = new Vector3(so.rot_x, so.rot_y, so.rot_z);
                     Vector3 scale = new Vector3(so.scale_x, so.scale_y, so.scale_z);
-                    GameObject obj = Instantiate(objs[i]) as GameObject;
+                    GameObject obj = Instantiate(objs[i]);
                     obj.name = objs[i].name;
                     obj.transform.SetParent(root.transform);
                     obj.transform.position = pos;
@@ -2353,22 +2349,22 @@ public class constructor : MonoBehaviour
 
     static void LoadBattery(LevelBattery lb)
     {
-        GameObject ball = GameObject.FindGameObjectWithTag("battery");
+        GameObject bat = GameObject.FindGameObjectWithTag("battery");
         Vector3 pos = new Vector3(lb.pos_x, lb.pos_y, lb.pos_z);
         Vector3 rot = new Vector3(lb.rot_x, lb.rot_y, lb.rot_z);
 
-        ball.transform.position = pos;
-        ball.transform.eulerAngles = rot;
+        bat.transform.position = pos;
+        bat.transform.eulerAngles = rot;
     }
 
     static void LoadFinish(LevelFinishObject fo)
     {
-        GameObject ball = GameObject.FindGameObjectWithTag("finish");
+        GameObject fin = GameObject.FindGameObjectWithTag("finish");
         Vector3 pos = new Vector3(fo.pos_x, fo.pos_y, fo.pos_z);
         Vector3 rot = new Vector3(fo.rot_x, fo.rot_y, fo.rot_z);
 
-        ball.transform.position = pos;
-        ball.transform.eulerAngles = rot;
+        fin.transform.position = pos;
+        fin.transform.eulerAngles = rot;
     }
 
     //works with directories

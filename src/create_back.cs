@@ -29,7 +29,7 @@ public class create_back : MonoBehaviour
                     g = back_objs[2];
                 }
 
-                GameObject ng = (GameObject)Instantiate(g);
+                GameObject ng = Instantiate(g);
                 Vector3 new_pos = temp_vec;
                 // Tiles are 4 units apart while the start offset uses 5, so the grid is not
                 // centred.

@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Pushes every rigidbody inside its trigger along its local up axis while on;
-/// On/Off/Pause/GoToStartPos/SaveStartPos are message handlers with no callers shown here.
+/// Pushes every rigidbody inside its trigger along its local up axis while on; On/Off come from a
+/// switch, Pause/SaveStartPos/GoToStartPos from the broadcasts to the level root.
 /// </summary>
 public class jet_engine : MonoBehaviour {
   public List<Rigidbody> bodies = new List<Rigidbody>();

@@ -46,7 +46,7 @@ public class level_end : MonoBehaviour {
 
   void AwakeEnergys() {
     for (int i = 0; i < 4; ++i) {
-      GameObject eff = Instantiate(en_effect, energy_points[i].position, Quaternion.identity) as GameObject;
+      GameObject eff = Instantiate(en_effect, energy_points[i].position, Quaternion.identity);
       energy_effect e = eff.GetComponent<energy_effect>();
       e.Init(energy_points[i], entered_block.transform);
       cur_energys.Add(eff);

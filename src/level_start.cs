@@ -54,7 +54,7 @@ public class level_start : MonoBehaviour {
     lit.enabled = e;
   }
   /// <summary>
-  /// Looks like an animation event, fired when the opening animation ends.
+  /// Animation event, fired when the opening animation ends.
   /// </summary>
   void AnimationStop() {
     lockal_aud.PlayOneShot(start_voice);

@@ -418,9 +418,8 @@ public class settings_manager : MonoBehaviour {
     {
         if (get_button_state != string.Empty)
         {
-            KeyCode curent_key;
-            curent_key = GetAnyKey();
-            if (curent_key != 0)
+            KeyCode curent_key = GetAnyKey();
+            if (curent_key != KeyCode.None)
             {
                 if (curent_key != KeyCode.Escape)
                 {
@@ -487,7 +486,7 @@ public class settings_manager : MonoBehaviour {
 
     KeyCode GetAnyKey()
     {
-        KeyCode kc = 0;
+        KeyCode kc = KeyCode.None;
         foreach (KeyCode kc_kod in System.Enum.GetValues(typeof(KeyCode)))
         {
             if (Input.GetKeyDown(kc_kod))

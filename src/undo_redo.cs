@@ -88,7 +88,7 @@ public class undo_redo : MonoBehaviour
         {
             if (con.objs[i].name == s.obj_name)
             {
-                GameObject o = Instantiate(con.objs[i], s.pos, s.rot) as GameObject;
+                GameObject o = Instantiate(con.objs[i], s.pos, s.rot);
                 o.name = s.obj_name;
                 o.transform.SetParent(GameObject.FindGameObjectWithTag("root").transform);
                 o.transform.localScale = s.scale;

@@ -10,7 +10,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The editor's test play, saving, loading, workshop upload and the way back to the main menu (J19-J23).
+/// The editor's test play, saving, loading, workshop upload and the way back to the main menu.
 /// </summary>
 public class EditorPlayTests : GameTest
 {
@@ -60,7 +60,7 @@ public class EditorPlayTests : GameTest
     }
 
     [Fact]
-    public void J19_test_play_starts_and_stops_the_level_wins_and_returns_a_fall_to_the_checkpoint()
+    public void test_play_starts_and_stops_the_level_wins_and_returns_a_fall_to_the_checkpoint()
     {
         Load("editor");
         GameObject bot = Tag("Player"), bat = Tag("battery"), cam = Tag("MainCamera");
@@ -109,7 +109,7 @@ public class EditorPlayTests : GameTest
     }
 
     [Fact]
-    public void J20_save_takes_a_name_or_generates_one_refuses_a_taken_one_and_fast_saves()
+    public void save_takes_a_name_or_generates_one_refuses_a_taken_one_and_fast_saves()
     {
         Load("editor");
         Ed.FastSave();
@@ -139,7 +139,7 @@ public class EditorPlayTests : GameTest
     }
 
     [Fact]
-    public void J21_load_lists_the_saves_restores_a_level_with_its_links_and_removes_a_save()
+    public void load_lists_the_saves_restores_a_level_with_its_links_and_removes_a_save()
     {
         Load("editor");
         GameObject sw = Place("switch"), door = Place("door"), conv = Place("conveyor"), box = Place("box");
@@ -197,7 +197,7 @@ public class EditorPlayTests : GameTest
     }
 
     [Fact]
-    public void J22_workshop_upload_needs_a_save_sends_new_or_update_and_keeps_the_id()
+    public void workshop_upload_needs_a_save_sends_new_or_update_and_keeps_the_id()
     {
         Load("editor");
         Ed.SendLevelToWorkshop();
@@ -254,7 +254,7 @@ public class EditorPlayTests : GameTest
     }
 
     [Fact]
-    public void J23_main_menu_from_the_editor_shows_the_loading_window_then_loads_the_menu()
+    public void main_menu_from_the_editor_shows_the_loading_window_then_loads_the_menu()
     {
         Load("editor");
         Ed.LoadMainMenu();

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The editor's palette, building, gizmo editing, removal, switch links, conveyor direction and view (J12-J18).
+/// The editor's palette, building, gizmo editing, removal, switch links, conveyor direction and view.
 /// </summary>
 public class EditorTests : GameTest
 {
@@ -63,7 +63,7 @@ public class EditorTests : GameTest
     }
 
     [Fact]
-    public void J12_palette_lists_pieces_by_category_and_a_click_builds_the_chosen_one()
+    public void palette_lists_pieces_by_category_and_a_click_builds_the_chosen_one()
     {
         // a hidden piece gets no button
         Resources.LoadAll<GameObject>("objects").First(o => o.name == "deform_block").GetComponent<obj_info>().hide = true;
@@ -106,7 +106,7 @@ public class EditorTests : GameTest
     }
 
     [Fact]
-    public void J13_gizmo_drags_move_scale_and_rotate_the_picked_object_and_the_edit_buttons_work()
+    public void gizmo_drags_move_scale_and_rotate_the_picked_object_and_the_edit_buttons_work()
     {
         Load("editor");
         Transform bot = GameObject.FindGameObjectWithTag("Player").transform;
@@ -163,7 +163,7 @@ public class EditorTests : GameTest
     }
 
     [Fact]
-    public void J15_remove_mode_deletes_a_clicked_piece_and_remove_all_clears_the_level()
+    public void remove_mode_deletes_a_clicked_piece_and_remove_all_clears_the_level()
     {
         Load("editor");
         // on the finish's top: a click above the finish's face hits only the box
@@ -190,7 +190,7 @@ public class EditorTests : GameTest
     }
 
     [Fact]
-    public void J16_switch_window_links_and_unlinks_clicked_switchables_and_sets_their_states()
+    public void switch_window_links_and_unlinks_clicked_switchables_and_sets_their_states()
     {
         Load("editor");
         button sw = Place("switch", -8, 4).GetComponent<button>();
@@ -230,7 +230,7 @@ public class EditorTests : GameTest
     }
 
     [Fact]
-    public void J17_conveyor_button_flips_its_direction_and_arrow()
+    public void conveyor_button_flips_its_direction_and_arrow()
     {
         Load("editor");
         conveyor c = Place("conveyor", -8, 4).GetComponent<conveyor>();
@@ -247,7 +247,7 @@ public class EditorTests : GameTest
     }
 
     [Fact]
-    public void J18_camera_focus_and_reset_grid_light_and_controls_panel()
+    public void camera_focus_and_reset_grid_light_and_controls_panel()
     {
         Load("editor");
         Place("box", 6.3f, 0.3f);

@@ -14,7 +14,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J2_story_list_shows_the_shipped_level_open_and_a_click_plays_it()
+    public void story_list_shows_the_shipped_level_open_and_a_click_plays_it()
     {
         Load("main_menu");
         load_button entry = StoryEntries().Single();
@@ -53,7 +53,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J3_workshop_entry_from_an_upload_subscribes_downloads_loads_and_shows_its_page()
+    public void workshop_entry_from_an_upload_subscribes_downloads_loads_and_shows_its_page()
     {
         // the item is uploaded from the editor as a player does it
         Load("editor");
@@ -97,7 +97,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J4_menu_button_opens_the_editor()
+    public void menu_button_opens_the_editor()
     {
         Load("main_menu");
         Find<main_menu>().OpenEditor();
@@ -108,7 +108,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J5_settings_open_over_the_menu_and_closing_shows_the_menu()
+    public void settings_open_over_the_menu_and_closing_shows_the_menu()
     {
         Load("main_menu");
         settings_manager sm = Find<settings_manager>();

@@ -21,7 +21,7 @@ public class PadLanguageTests : GameTest
     }
 
     [Fact]
-    public void J10_pad_pans_the_editor_camera_moves_the_robot_and_works_magnet_and_catch()
+    public void pad_pans_the_editor_camera_moves_the_robot_and_works_magnet_and_catch()
     {
         Load("editor");
         Transform cam = Find<camera_folow>().transform;
@@ -90,7 +90,7 @@ public class PadLanguageTests : GameTest
     }
 
     [Fact]
-    public void J11_russian_system_gives_russian_labels_tooltips_and_object_names()
+    public void russian_system_gives_russian_labels_tooltips_and_object_names()
     {
         Application.systemLanguage = SystemLanguage.Russian;
         Load("main_menu");

@@ -67,7 +67,7 @@ public class PiecesTests : GameTest
     }
 
     [Fact]
-    public void J28_switch_triggered_and_plain_modes_occupant_destroyed_inside_start_and_reset()
+    public void switch_triggered_and_plain_modes_occupant_destroyed_inside_start_and_reset()
     {
         constructor c = Editor();
         GameObject sw = Place("switch", -4, -5), door = Place("door", 0, -5), box = Place("box", 4, -5), box2 = Place("box", 8, -5);
@@ -120,7 +120,7 @@ public class PiecesTests : GameTest
     }
 
     [Fact]
-    public void J29_door_opens_while_powered_and_occupied_by_the_robot_or_a_physics_body_lights_and_reset()
+    public void door_opens_while_powered_and_occupied_by_the_robot_or_a_physics_body_lights_and_reset()
     {
         constructor c = Editor();
         GameObject sw = Place("switch", -4, -5), door = Place("door", 0, -5), box = Place("box", 4, -5);
@@ -152,7 +152,7 @@ public class PiecesTests : GameTest
     }
 
     [Fact]
-    public void J30_conveyor_rollers_turn_by_direction_while_on_stop_in_pause_and_reset()
+    public void conveyor_rollers_turn_by_direction_while_on_stop_in_pause_and_reset()
     {
         constructor c = Editor();
         GameObject conv = Place("conveyor", 0, -5);
@@ -184,7 +184,7 @@ public class PiecesTests : GameTest
     }
 
     [Fact]
-    public void J31_jet_engine_pushes_bodies_along_its_up_axis_while_on()
+    public void jet_engine_pushes_bodies_along_its_up_axis_while_on()
     {
         constructor c = Editor();
         GameObject jet = Place("jet_engine", 0, -5), box = Place("box", 4, -5);
@@ -213,7 +213,7 @@ public class PiecesTests : GameTest
     }
 
     [Fact]
-    public void J32_magnet_pulls_metal_bodies_while_on()
+    public void magnet_pulls_metal_bodies_while_on()
     {
         constructor c = Editor();
         GameObject sw = Place("switch", -8, -5), mag = Place("magnet", 0, -5), barrel = Place("barrel", 2, -5), box = Place("box", -2, -5);
@@ -237,7 +237,7 @@ public class PiecesTests : GameTest
     }
 
     [Fact]
-    public void J33_laser_beam_ends_at_the_first_hit_and_switches_the_hit_object_as_it_changes()
+    public void laser_beam_ends_at_the_first_hit_and_switches_the_hit_object_as_it_changes()
     {
         constructor c = Editor();
         GameObject las = Place("laser", -4, -5), sw = Place("switch", -4, -1), box = Place("box", 4, -5);
@@ -260,7 +260,7 @@ public class PiecesTests : GameTest
     }
 
     [Fact]
-    public void J34_loader_floor_travels_between_min_and_max_waiting_at_each_end()
+    public void loader_floor_travels_between_min_and_max_waiting_at_each_end()
     {
         constructor c = Editor();
         Transform floor = Place("loader", 0, -5).transform.Find("floor");
@@ -281,7 +281,7 @@ public class PiecesTests : GameTest
     }
 
     [Fact]
-    public void J35_deform_hard_hits_dent_the_mesh_within_max_deform_and_reset_restores_it()
+    public void deform_hard_hits_dent_the_mesh_within_max_deform_and_reset_restores_it()
     {
         constructor c = Editor();
         GameObject d = Place("deform_block", -4, -5);
@@ -300,7 +300,7 @@ public class PiecesTests : GameTest
     }
 
     [Fact]
-    public void J36_a_matching_energy_block_in_the_energy_trigger_powers_its_switch_leaving_switches_off()
+    public void a_matching_energy_block_in_the_energy_trigger_powers_its_switch_leaving_switches_off()
     {
         constructor c = Editor();
         GameObject et = Place("energy_trigger", -4, -5), door = Place("door", 0, -5), blk = Place("energy_block", 4, -5);
@@ -319,7 +319,7 @@ public class PiecesTests : GameTest
     }
 
     [Fact]
-    public void J37_finish_trigger_draws_the_robot_in_spins_the_bones_hides_it_then_a_win()
+    public void finish_trigger_draws_the_robot_in_spins_the_bones_hides_it_then_a_win()
     {
         constructor c = Editor();
         GameObject fin = GameObject.FindGameObjectWithTag("finish"), bot = GameObject.FindGameObjectWithTag("Player");
@@ -354,7 +354,7 @@ public class PiecesTests : GameTest
     }
 
     [Fact]
-    public void J27_robot_flies_with_even_thrust_grabs_and_lets_go_pulls_with_its_magnet_keeps_velocity_in_pause()
+    public void robot_flies_with_even_thrust_grabs_and_lets_go_pulls_with_its_magnet_keeps_velocity_in_pause()
     {
         GameObject bot = StoryLevelTests.Started();
         Rigidbody body = bot.GetComponent<Rigidbody>();

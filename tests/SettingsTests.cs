@@ -19,7 +19,7 @@ public class SettingsTests : GameTest
     }
 
     [Fact]
-    public void J6_sliders_scale_sounds_music_and_voice_also_in_the_next_scene()
+    public void sliders_scale_sounds_music_and_voice_also_in_the_next_scene()
     {
         Load("editor");
         Sm().SetSoundsVolume(0.5f);
@@ -48,7 +48,7 @@ public class SettingsTests : GameTest
     }
 
     [Fact]
-    public void J7_fullscreen_resolutions_from_768_and_effect_toggles()
+    public void fullscreen_resolutions_from_768_and_effect_toggles()
     {
         Load("main_menu");
         Dropdown res = Ctl<Dropdown>("video/toggles/res");
@@ -73,7 +73,7 @@ public class SettingsTests : GameTest
     }
 
     [Fact]
-    public void J8_pad_mappings_reach_joystic_manager_and_a_rebound_key_reaches_the_robot()
+    public void pad_mappings_reach_joystic_manager_and_a_rebound_key_reaches_the_robot()
     {
         Load("editor");
         Sm().SetCamMoveType(2);
@@ -109,7 +109,7 @@ public class SettingsTests : GameTest
     }
 
     [Fact]
-    public void J9_applied_settings_are_loaded_at_the_next_start()
+    public void applied_settings_are_loaded_at_the_next_start()
     {
         Load("main_menu");
         Sm().SetMusicVolume(0.25f);

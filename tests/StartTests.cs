@@ -7,7 +7,7 @@ using Xunit;
 public class StartTests : GameTest
 {
     [Fact]
-    public void J1_splash_loads_main_menu_after_two_seconds_keeping_the_shared_objects_once()
+    public void splash_loads_main_menu_after_two_seconds_keeping_the_shared_objects_once()
     {
         Host.LoadFirstScene("splash");
         Host.Run(1.9f);

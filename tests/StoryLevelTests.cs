@@ -28,7 +28,7 @@ public class StoryLevelTests : GameTest
     }
 
     [Fact]
-    public void J24_a_story_level_loads_and_the_pod_slides_the_robot_out_before_pausing_is_allowed()
+    public void a_story_level_loads_and_the_pod_slides_the_robot_out_before_pausing_is_allowed()
     {
         GameObject pod = Play();
         GameObject bot = GameObject.FindGameObjectWithTag("Player");
@@ -60,7 +60,7 @@ public class StoryLevelTests : GameTest
     }
 
     [Fact]
-    public void J25_escape_pauses_and_resumes_everything_settings_and_main_menu_from_the_pause_window()
+    public void escape_pauses_and_resumes_everything_settings_and_main_menu_from_the_pause_window()
     {
         GameObject bot = Started();
         Rigidbody bat = GameObject.FindGameObjectWithTag("battery").GetComponent<Rigidbody>();
@@ -97,7 +97,7 @@ public class StoryLevelTests : GameTest
     }
 
     [Fact]
-    public void J26_battery_in_the_finish_wins_and_opens_the_next_level_a_fall_returns_to_the_lit_checkpoint()
+    public void battery_in_the_finish_wins_and_opens_the_next_level_a_fall_returns_to_the_lit_checkpoint()
     {
         GameObject bot = Started();
         Collider bc = bot.GetComponent<Collider>();

@@ -33,7 +33,7 @@ public class ToolsTests : GameTest
     }
 
     [Fact]
-    public void J38_camera_pans_and_zooms_within_bounds_in_the_editor_and_follows_the_robot_in_play()
+    public void camera_pans_and_zooms_within_bounds_in_the_editor_and_follows_the_robot_in_play()
     {
         Load("editor");
         Transform cam = Find<camera_folow>().transform;
@@ -75,7 +75,7 @@ public class ToolsTests : GameTest
     }
 
     [Fact]
-    public void J39_voice_says_neutral_lines_at_random_gaps_a_happy_line_on_jump_none_while_paused_or_speaking()
+    public void voice_says_neutral_lines_at_random_gaps_a_happy_line_on_jump_none_while_paused_or_speaking()
     {
         PlayCatLevel();
         ball_voice voice = Find<ball_voice>();
@@ -116,7 +116,7 @@ public class ToolsTests : GameTest
     }
 
     [Fact]
-    public void J40_a_collected_cat_sounds_once_is_saved_on_quit_and_is_gone_from_the_next_story_level()
+    public void a_collected_cat_sounds_once_is_saved_on_quit_and_is_gone_from_the_next_story_level()
     {
         PlayCatLevel();
         steam_atchvments st = Find<steam_atchvments>();
@@ -148,7 +148,7 @@ public class ToolsTests : GameTest
     }
 
     [Fact]
-    public void J40_twenty_distinct_ids_unlock_each_achievement_with_its_popup_the_workshop_once()
+    public void twenty_distinct_ids_unlock_each_achievement_with_its_popup_the_workshop_once()
     {
         Load("main_menu");
         steam_atchvments st = Find<steam_atchvments>();
@@ -186,7 +186,7 @@ public class ToolsTests : GameTest
     }
 
     [Fact]
-    public void J41_create_back_builds_the_background_under_its_root_and_clears_it()
+    public void create_back_builds_the_background_under_its_root_and_clears_it()
     {
         Load("editor");
         create_back cb = new GameObject("back").AddComponent<create_back>();
@@ -207,7 +207,7 @@ public class ToolsTests : GameTest
     }
 
     [Fact]
-    public void J42_fix_ids_gives_every_id_under_the_level_root_a_new_one_on_space()
+    public void fix_ids_gives_every_id_under_the_level_root_a_new_one_on_space()
     {
         Load("editor");
         GameObject root = GameObject.FindGameObjectWithTag("root");
@@ -230,7 +230,7 @@ public class ToolsTests : GameTest
     }
 
     [Fact]
-    public void J43_wheel_spins_by_arrow_keys_and_its_clamped_blur_reaches_the_material()
+    public void wheel_spins_by_arrow_keys_and_its_clamped_blur_reaches_the_material()
     {
         Load("editor");
         GameObject wheel = new GameObject("wheel");
@@ -252,7 +252,7 @@ public class ToolsTests : GameTest
     }
 
     [Fact]
-    public void J44_material_factory_caches_one_named_material_per_shader_throws_on_unknown_and_destroys_all()
+    public void material_factory_caches_one_named_material_per_shader_throws_on_unknown_and_destroys_all()
     {
         Load("editor");
         Shader bloom = Shader.Register("Hidden/Post FX/Bloom");

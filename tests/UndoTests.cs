@@ -4,7 +4,7 @@ using Xunit;
 using E = EditorTests;
 
 /// <summary>
-/// The editor's undo and redo (J14) and the step rules they rest on.
+/// The editor's undo and redo and the step rules they rest on.
 /// </summary>
 public class UndoTests : GameTest
 {
@@ -28,7 +28,7 @@ public class UndoTests : GameTest
     static GameObject Box { get { return Object.FindObjectsOfType<obj_info>().SingleOrDefault(i => i.name == "box")?.gameObject; } }
 
     [Fact]
-    public void J14_keys_and_buttons_undo_and_redo_create_move_rotate_scale_and_delete()
+    public void keys_and_buttons_undo_and_redo_create_move_rotate_scale_and_delete()
     {
         Load("editor");
         Assert.False(Undo.activeSelf);
